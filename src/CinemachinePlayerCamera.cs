@@ -1,0 +1,7 @@
+using Cinemachine;
+using Mirror;
+using UnityEngine;
+
+public class CinemachinePlayerCamera : MonoBehaviour
+{
+}

@@ -1,0 +1,31 @@
+using System.Collections.Generic;
+using UnityEngine;
+using Mirror;
+
+public class RoomPlayer : NetworkBehaviour
+{
+    private List<Transform> _positions = new List<Transform>();
+    
+    public override void OnStartAuthority()
+    {
+        CmdSetPlayerPosition();
+    }
+
+    [Command]
+    void CmdSetPlayerPosition()
+    {
+        GameObject gameObject = FindObjectOfType<SpawnPool>().gameObject;
+        for (int i = 0; i < gameObject.transform.childCount; i++)
+        {
+            _positions.Add(gameObject.transform.GetChild(i).transform);
+        }
+        RpcMovePlayer(_positions[NetworkServer.connections.Count-1].transform);
+    }
+    
+    [ClientRpc]
+    void RpcMovePlayer(Transform parent)
+    {
+        transform.position = parent.position;
+    }
+
+}
