@@ -27,7 +27,7 @@ public class Timer : NetworkBehaviour
 
             _seconds = _seconds - 1;
             
-            if (_seconds <= 0)
+            if (_seconds < 0)
             {
                 _minutes = _minutes - 1;
                 
