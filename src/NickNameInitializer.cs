@@ -6,11 +6,16 @@ using UnityEngine.Serialization;
 public class NickNameInitializer : NetworkBehaviour
 {
     [SerializeField] TMP_Text _nickName;
-    private string _playerName;
+    [SyncVar] private string _playerName;
 
     public override void OnStartClient()
     {
-        CmdChangeNick(NetworkClient.connection.identity.netId.ToString());
+        _nickName.text = _playerName;
+    }
+
+    public override void OnStartAuthority()
+    {
+        CmdChangeNick(netId.ToString());
     }
 
     [Command]

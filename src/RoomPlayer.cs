@@ -19,13 +19,13 @@ public class RoomPlayer : NetworkBehaviour
         {
             _positions.Add(gameObject.transform.GetChild(i).transform);
         }
-        RpcMovePlayer(_positions[NetworkServer.connections.Count-1].transform);
+        RpcMovePlayer(_positions[(NetworkServer.connections.Count-1) % _positions.Count].position);
     }
     
     [ClientRpc]
-    void RpcMovePlayer(Transform parent)
+    void RpcMovePlayer(Vector3 position)
     {
-        transform.position = parent.position;
+        transform.position = position;
     }
 
 }

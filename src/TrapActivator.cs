@@ -20,10 +20,12 @@ public class TrapActivator : NetworkBehaviour
         _renderer = GetComponent<Renderer>();
     }
     
+    [ServerCallback]
     void Update()
     {
         if (_playerNearby && _canActivate)
         {
+            _canActivate = false;
             RpcActivateTrap();
         }
     }
@@ -31,7 +33,6 @@ public class TrapActivator : NetworkBehaviour
     [ClientRpc]
     private void RpcActivateTrap()
     {
-        _canActivate = false;
         _renderer.material.shader = Shader.Find("Unlit");
         _renderer.material.SetColor("_Color", Color.red);
         _trap.SetActive(_state);

@@ -16,8 +16,8 @@ public class Trigger : NetworkBehaviour
         }
     }
 
-    // Method to handle the cube creation (client rpc)
-    [ClientRpc]
+    // Method to handle the cube creation (server)
+    [Server]
     private void CreateCube(Transform playerTransform)
     {
         if (_cubePrefab != null)

@@ -17,6 +17,7 @@ public class ClientCallbackAttribute : Attribute { }
 public class NetworkBehaviour : MonoBehaviour
 {
     public bool isLocalPlayer { get; internal set; }
+    public uint netId => GetComponent<NetworkIdentity>().netId;
     public virtual void OnStartServer() { }
     public virtual void OnStartClient() { }
     public virtual void OnStartAuthority() { }

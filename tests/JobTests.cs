@@ -218,6 +218,9 @@ public class JobTests
     {
         var pool = Object.FindObjectOfType<SpawnPool>().transform;
         Assert.Equal((pool.GetChild(0).position, pool.GetChild(1).position), (Position, _scene.Other.transform.position));
+        var third = new GameObject().AddComponent<RoomPlayer>().gameObject;
+        NetworkServer.AddPlayerForConnection(new NetworkConnection(), third);
+        Assert.Equal(pool.GetChild(0).position, third.transform.position);
     }
 
     [Fact]
