@@ -42,7 +42,7 @@ public class PlayerMovement : NetworkBehaviour
         _playerKeyBinds = new PlayerKeyBinds();
         _playerKeyBinds.Enable();
         _mainCamera = Camera.main;
-        _bodyVisualGameObject.gameObject.SetActive(false);
+        _bodyVisualGameObject.SetActive(false);
         Cursor.lockState = CursorLockMode.Locked;
         Cursor.visible = _isVisibleCursor;
         _audioSource = GetComponent<AudioSource>();
@@ -194,9 +194,8 @@ public class PlayerMovement : NetworkBehaviour
         }
         // Get the input from the player
         Vector2 input = GetMouseDelta();
-        Vector3 forward = new Vector3(input.x, 0f, input.y);
         // Calculate the movement direction
-        Vector3 movement = _mainCamera.transform.forward * forward.z + _mainCamera.transform.right * forward.x;
+        Vector3 movement = _mainCamera.transform.forward * input.y + _mainCamera.transform.right * input.x;
         movement.y = 0f;
         movement.Normalize();
         _bodyTransform.rotation = Quaternion.Euler(0f, _mainCamera.transform.eulerAngles.y, 0f);

@@ -110,7 +110,6 @@ public class GameObject : Object
     }
 
     public Transform transform { get; }
-    public GameObject gameObject => this;
     public bool activeSelf { get; private set; } = true;
     public void SetActive(bool value) => activeSelf = value;
     public T GetComponent<T>() => components.OfType<T>().FirstOrDefault();
