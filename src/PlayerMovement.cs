@@ -105,7 +105,7 @@ public class PlayerMovement : NetworkBehaviour
         _playerVelocity.x = Mathf.Lerp(_playerVelocity.x, 0, Time.deltaTime * _friction);
         _playerVelocity.z = Mathf.Lerp(_playerVelocity.z, 0, Time.deltaTime * _friction);
     }
-    public Vector2 GetMouseDelta()
+    public Vector2 GetMovementInput()
     {
         return _playerKeyBinds.Player.Movement.ReadValue<Vector2>();
     }
@@ -117,7 +117,7 @@ public class PlayerMovement : NetworkBehaviour
     {
         return _playerKeyBinds.Player.Run.ReadValue<float>() > 0f;
     }
-    bool isWalking()
+    bool IsWalking()
     {
         return _playerKeyBinds.Player.Movement.ReadValue<Vector2>().sqrMagnitude > 0f;
     }
@@ -145,7 +145,7 @@ public class PlayerMovement : NetworkBehaviour
     }
     public void AudioService()
     {
-        if (isWalking() && IsRunning() && Mathf.Abs(_playerVelocity.y) < 1 && Mathf.Abs(_playerVelocity.y) > 0f)
+        if (IsWalking() && IsRunning() && Mathf.Abs(_playerVelocity.y) < 1 && Mathf.Abs(_playerVelocity.y) > 0f)
         {
             if (!_audioSource.isPlaying)
             {
@@ -154,7 +154,7 @@ public class PlayerMovement : NetworkBehaviour
             _audioSource.volume += Mathf.Lerp(0, 1, Time.deltaTime);
             _audioSource.pitch = 1.4f;
         }
-        else if (isWalking() && Mathf.Abs(_playerVelocity.y) < 1 && Mathf.Abs(_playerVelocity.y) > 0f)
+        else if (IsWalking() && Mathf.Abs(_playerVelocity.y) < 1 && Mathf.Abs(_playerVelocity.y) > 0f)
         {
             if (!_audioSource.isPlaying)
             {
@@ -172,14 +172,14 @@ public class PlayerMovement : NetworkBehaviour
     {
         _groundedPlayer = _characterController.isGrounded;
         // Determine the current speed
-        if (isWalking() && IsRunning())
+        if (IsWalking() && IsRunning())
         {
             _currentSpeed = _runSpeed;
             _animator.SetBool("Walk", false);
             _animator.SetBool("Idle", false);
             _animator.SetBool("Run", true);
         }
-        else if (isWalking())
+        else if (IsWalking())
         {
             _currentSpeed = _speed;
             _animator.SetBool("Walk", true);
@@ -193,7 +193,7 @@ public class PlayerMovement : NetworkBehaviour
             _animator.SetBool("Run", false);
         }
         // Get the input from the player
-        Vector2 input = GetMouseDelta();
+        Vector2 input = GetMovementInput();
         // Calculate the movement direction
         Vector3 movement = _mainCamera.transform.forward * input.y + _mainCamera.transform.right * input.x;
         movement.y = 0f;
