@@ -14,10 +14,10 @@ public class CinemachineShake : MonoBehaviour
         _virtualCamera = GetComponent<CinemachineVirtualCamera>();
     }
 
-    public void ShakeCamera(float _intensity, float time)
+    public void ShakeCamera(float intensity, float time)
     {
         CinemachineBasicMultiChannelPerlin virtualCameraNoise = _virtualCamera.GetCinemachineComponent<CinemachineBasicMultiChannelPerlin>();
-        virtualCameraNoise.m_AmplitudeGain = _intensity;
+        virtualCameraNoise.m_AmplitudeGain = intensity;
         _shakeTimer = time;
         StartCoroutine(StopShakingForTimer(virtualCameraNoise));
     }
