@@ -14,10 +14,10 @@ public class RoomPlayer : NetworkBehaviour
     [Command]
     void CmdSetPlayerPosition()
     {
-        GameObject gameObject = FindObjectOfType<SpawnPool>().gameObject;
-        for (int i = 0; i < gameObject.transform.childCount; i++)
+        GameObject spawnPool = FindObjectOfType<SpawnPool>().gameObject;
+        for (int i = 0; i < spawnPool.transform.childCount; i++)
         {
-            _positions.Add(gameObject.transform.GetChild(i).transform);
+            _positions.Add(spawnPool.transform.GetChild(i));
         }
         RpcMovePlayer(_positions[(NetworkServer.connections.Count-1) % _positions.Count].position);
     }
